@@ -49,9 +49,9 @@ namespace ZallaTro
             }
         }
 
-        public Material setProperValue(Material material, string shaderName)
+        public Material setProperValue(Material material, string shader)
         {
-            string customName = shaderName.Replace("Brivovel", "Custom");
+            string customName = shader.Replace("Brivovel", "Custom");
             customName = checkNaming(customName);
             Shader customShader = Shader.Find(customName);
             if (customShader == null)

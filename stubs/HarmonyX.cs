@@ -1,0 +1,7 @@
+// Stand-in for HarmonyX's Harmony.UnpatchSelf(), which Lib.Harmony lacks: hands on to the real UnpatchAll(Id).
+namespace HarmonyLib;
+
+public static class HarmonyXExtensions
+{
+    public static void UnpatchSelf(this Harmony harmony) => harmony.UnpatchAll(harmony.Id);
+}
