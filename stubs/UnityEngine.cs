@@ -109,7 +109,7 @@ public class AssetBundle : Object
         foreach (var line in lines)
         {
             var pathAndShader = line.Split('=');
-            bundle.assets[pathAndShader[0]] = new Material(Shader.Load(pathAndShader[1])) { name = pathAndShader[0] };
+            bundle.assets[pathAndShader[0]] = new Material(Shader.Load(pathAndShader[1]));
         }
 
         return bundle;
