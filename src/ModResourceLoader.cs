@@ -261,10 +261,8 @@ namespace GarnoNo
             var resourceName = execAssembly.GetManifestResourceNames()
                 .Single(str => str.EndsWith(filename));
 
-            using (var stream = execAssembly.GetManifestResourceStream(resourceName))
-            {
-                return AssetBundle.LoadFromStream(stream);
-            }
+            var stream = execAssembly.GetManifestResourceStream(resourceName);
+            return AssetBundle.LoadFromStream(stream);
         }
 
     }

@@ -37,15 +37,26 @@ public class ObjectDB : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        foreach (var item in m_items) m_itemByHash[item.name.GetHashCode()] = item;
+        foreach (var item in m_items) m_itemByHash[item.name.GetStableHashCode()] = item;
     }
 
-    public GameObject GetItemPrefab(string name) => m_itemByHash.GetValueOrDefault(name.GetHashCode());
+    public GameObject GetItemPrefab(string name) => m_itemByHash.GetValueOrDefault(name.GetStableHashCode());
 
     public StatusEffect GetStatusEffect(int hash) => m_StatusEffects.Find(x => x.GetHashCode() == hash);
 
     public Recipe GetRecipe(ItemDrop.ItemData item) =>
         m_recipes.Find(x => x.m_item.m_itemData.m_shared.m_name == item.m_shared.m_name);
+}
+
+public static class StringExtensionMethods
+{
+    // The game's name hash: the same in every run and on every machine, unlike string.GetHashCode.
+    public static int GetStableHashCode(this string str)
+    {
+        var hash = unchecked((int)2166136261);
+        foreach (var c in str) hash = unchecked((hash ^ c) * 16777619);
+        return hash;
+    }
 }
 
 public class Recipe

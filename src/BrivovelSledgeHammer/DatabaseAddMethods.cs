@@ -83,6 +83,6 @@ public class DatabaseAddMethods
         var d = (Dictionary<int, GameObject>)typeof(ObjectDB)
             .GetField("m_itemByHash", BindingFlags.Instance | BindingFlags.NonPublic)
             ?.GetValue(ObjectDB.instance);
-        d[newPrefab.name.GetHashCode()] = newPrefab;
+        d[newPrefab.name.GetStableHashCode()] = newPrefab;
     }
 }
