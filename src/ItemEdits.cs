@@ -21,7 +21,7 @@ namespace GarnoNo
                 Debug.Log("Working with sledge: " + sledge.name);
 
                 Attack sledgePrimary = sledgeDrop.m_itemData.m_shared.m_attack.Clone();
-                if (sledgePrimary == null || sledgePrimary.m_attackType != (Attack.AttackType)4)
+                if (sledgePrimary == null || sledgePrimary.m_attackType != Attack.AttackType.Area)
                 {
                     Debug.Log("Sledge Primary not standard skipping: " + sledge.name);
                     return;
