@@ -80,9 +80,9 @@ public class DatabaseAddMethods
 
         if (ObjectDB.instance.GetItemPrefab(newPrefab.name) != null) return;
         ObjectDB.instance.m_items.Add(newPrefab);
-        var d = (Dictionary<int, GameObject>)typeof(ObjectDB)
+        var itemByHash = (Dictionary<int, GameObject>)typeof(ObjectDB)
             .GetField("m_itemByHash", BindingFlags.Instance | BindingFlags.NonPublic)
             ?.GetValue(ObjectDB.instance);
-        d[newPrefab.name.GetStableHashCode()] = newPrefab;
+        itemByHash[newPrefab.name.GetStableHashCode()] = newPrefab;
     }
 }

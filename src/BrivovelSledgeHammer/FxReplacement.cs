@@ -27,10 +27,10 @@ public class FxReplacment
         var spawnArea = gameObject.GetComponent<SpawnArea>();
         if (spawnArea != null)
         {
-            var hitEffect = spawnArea.m_spawnEffects;
-            if (hitEffect != null)
+            var spawnEffect = spawnArea.m_spawnEffects;
+            if (spawnEffect != null)
             {
-                findEffectsAndChange(hitEffect.m_effectPrefabs);
+                findEffectsAndChange(spawnEffect.m_effectPrefabs);
             }
         }
 
@@ -110,13 +110,13 @@ public class FxReplacment
         }
     }
 
-    private void fixPDestructable(Destructible minerock5)
+    private void fixPDestructable(Destructible destructible)
     {
-        var hitEffect = minerock5.m_hitEffect;
+        var hitEffect = destructible.m_hitEffect;
         if (hitEffect != null)
             findEffectsAndChange(hitEffect.m_effectPrefabs);
 
-        var destroyedEffect = minerock5.m_destroyedEffect;
+        var destroyedEffect = destructible.m_destroyedEffect;
         if (destroyedEffect != null)
             findEffectsAndChange(destroyedEffect.m_effectPrefabs);
     }
@@ -132,13 +132,13 @@ public class FxReplacment
             findEffectsAndChange(destroyedEffect.m_effectPrefabs);
     }
 
-    private void fixMineRock(MineRock minerock5)
+    private void fixMineRock(MineRock minerock)
     {
-        var hitEffect = minerock5.m_hitEffect;
+        var hitEffect = minerock.m_hitEffect;
         if (hitEffect != null)
             findEffectsAndChange(hitEffect.m_effectPrefabs);
 
-        var destroyedEffect = minerock5.m_destroyedEffect;
+        var destroyedEffect = minerock.m_destroyedEffect;
         if (destroyedEffect != null)
             findEffectsAndChange(destroyedEffect.m_effectPrefabs);
     }
