@@ -16,7 +16,7 @@ namespace Tests;
 
 public class ModTests
 {
-    // Job 1: BepInEx adds the plug-in and sends Awake; OnDestroy takes its patches off again.
+    // BepInEx adds the plug-in and sends Awake; OnDestroy takes its patches off again.
     [Fact]
     public void PluginAwakePatchesGameAndSceneAndOnDestroyUnpatches()
     {
@@ -26,7 +26,7 @@ public class ModTests
         Assert.Empty(owner.GetPatchedMethods());
     }
 
-    // Job 2: the first ZNetScene.Awake of a game reworks each sledge with the battleaxe.
+    // The first ZNetScene.Awake of a game reworks each sledge with the battleaxe.
     [Fact]
     public void SceneAwakeGivesSledgesTheBattleaxeSwingAndTheSlamAsSecondary()
     {
@@ -96,7 +96,7 @@ public class ModTests
         Assert.NotNull(Shared(nextGame).m_secondaryAttack);
     }
 
-    // Job 3: items, recipes and status effects enter a valid ObjectDB.
+    // Items, recipes and status effects enter a valid ObjectDB.
     [Fact]
     public void DatabaseAddsItemRecipeAndStatusToAValidObjectDB()
     {
@@ -152,7 +152,7 @@ public class ModTests
         Assert.Equal(new[] { 1, 1, 0 }, new[] { objectDB.m_items.Count, objectDB.m_recipes.Count, objectDB.m_StatusEffects.Count });
     }
 
-    // Job 4: each kind of prefab's effects point at the namesakes in the given list.
+    // Each kind of prefab's effects point at the namesakes in the given list.
     [Fact]
     public void FxReplacmentPointsEffectsOfEachKindAtTheirNamesakes()
     {
@@ -207,7 +207,7 @@ public class ModTests
         Assert.Equal("sfx_unknown", step.m_effectPrefabs[1].name);
     }
 
-    // Job 5: Brivovel materials of an object and its children get the game's shaders.
+    // Brivovel materials of an object and its children get the game's shaders.
     [Fact]
     public void ShaderReplacmentGivesBrivovelMaterialsInChildrenTheGameShader()
     {
@@ -258,7 +258,7 @@ public class ModTests
         Assert.Equal(game, material.shader.name);
     }
 
-    // Job 6: the embedded fur bundle fills every material field, each with the game's shader.
+    // The embedded fur bundle fills every material field, each with the game's shader.
     [Fact]
     public void LoadAssetsFillsAllFurMaterialsWithTheGameShaders()
     {
